@@ -51,8 +51,22 @@ namespace WBP_Home_A_BT.Enum
         userInfoRead = 0x0D,
 
         /// <summary>
-        /// Codes are explicit, so member order does not set them; 0x07 to 0x0B and 0x0E have no
-        /// member.
+        /// ABP data read in the selected mode
+        /// </summary>
+        _0A_READ_ABP_DATA_SELECT_MODE = 0x0A,
+
+        /// <summary>
+        /// ABP data clear in the selected mode
+        /// </summary>
+        _0B_CLEAR_ABP_DATA_SELECT_MODE = 0x0B,
+
+        /// <summary>
+        /// ABP memo read
+        /// </summary>
+        _0E_READ_ABP_DATA_MEMO = 0x0E,
+
+        /// <summary>
+        /// Codes are explicit, so member order does not set them; 0x07 to 0x09 have no member.
         /// </summary>
         NACK = 0x91,
 
