@@ -11,19 +11,17 @@ namespace Connection.Class
 
     /// <summary>
     /// What a connection needs to find its device: the USB HID vendor and product ids, and the
-    /// BLE name, service, write and notify ids and packet size.
+    /// BLE name, service, write and notify ids and packet size. A USB HID link has no baud rate.
     /// </summary>
     public class Variable
     {
         public Variable(BaudRate baudRate, int vendorID, int productID, BLE_Information bleInformation)
         {
-            BaudRate = baudRate;
             VendorID = vendorID;
             ProductID = productID;
             BLEInformation = bleInformation;
         }
 
-        public BaudRate BaudRate { get; }
         public int VendorID { get; }
         public int ProductID { get; }
         public BLE_Information BLEInformation { get; }
