@@ -11,7 +11,7 @@ namespace Connection.Class
 
     /// <summary>
     /// What a connection needs to find its device: the USB HID vendor and product ids, and the
-    /// BLE name, service, write and notify ids and packet size. A USB HID link has no baud rate.
+    /// BLE information. A USB HID link has no baud rate.
     /// </summary>
     public class Variable
     {
@@ -26,22 +26,15 @@ namespace Connection.Class
         public int ProductID { get; }
         public BLE_Information BLEInformation { get; }
 
+        /// <summary>
+        /// The BLE name, service, write and notify ids and packet size. Only the BLE radio reads
+        /// them, and this stand-in has none.
+        /// </summary>
         public class BLE_Information
         {
             public BLE_Information(string name, string serviceID, string writeID, string notifyID, int packetSize)
             {
-                Name = name;
-                ServiceID = serviceID;
-                WriteID = writeID;
-                NotifyID = notifyID;
-                PacketSize = packetSize;
             }
-
-            public string Name { get; }
-            public string ServiceID { get; }
-            public string WriteID { get; }
-            public string NotifyID { get; }
-            public int PacketSize { get; }
         }
     }
 
