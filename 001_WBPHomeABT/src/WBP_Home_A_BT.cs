@@ -135,7 +135,7 @@ namespace WBP_Home_A_BT
             CallOnReceivedRaw(EffectiveByte);
 
             // At the start of a frame, bytes before the first Header followed by Device are
-            // dropped. If the only Header is the last byte, nothing is dropped.
+            // dropped. If the only Header is the last byte, nothing is dropped here.
             if(messageLength == 0 && messageReceiced.Count == 0)
             {
                 var index = 0;
@@ -168,7 +168,8 @@ namespace WBP_Home_A_BT
             }
 
             // At frame start, a chunk opening with Header but a different second byte is dropped,
-            // while a lone Header byte is kept.
+            // while a lone Header byte is kept. Any other chunk that arrives while no frame is under
+            // way is dropped too, so that the next chunk is searched for a frame start again.
             if(messageLength == 0 && EffectiveByte[0] == Header)
             {
                 if (EffectiveByte.Length > 1)
@@ -183,7 +184,7 @@ namespace WBP_Home_A_BT
                     messageReceiced.AddRange(EffectiveByte);
                 }
             }
-            else
+            else if (messageReceiced.Count > 0)
             {
                 messageReceiced.AddRange(EffectiveByte);
             }
