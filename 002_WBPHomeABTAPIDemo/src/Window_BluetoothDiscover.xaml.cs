@@ -22,12 +22,20 @@ namespace WBP_Home_A_BT_API_Demo
             // scanner as given.
             Connection.BLE_Scanner.InitScan(new System.Collections.Generic.List<string>() { "WatchBP Home" }, 500);
 
-            // Handlers attach to static scanner events and are never detached, so each opened
-            // window adds another subscriber.
+            // Handlers attach to static scanner events; OnClosed detaches them and stops the scan.
             Connection.BLE_Scanner.DeviceAdded += OnDeviceAdded;
             Connection.BLE_Scanner.DeviceRemoved += OnDeviceRemoved;
             Connection.BLE_Scanner.SignalStrengthUpdated += DeviceWatcher_SignalStrengthUpdated;
             Connection.BLE_Scanner.StartScan();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            Connection.BLE_Scanner.StopScan();
+            Connection.BLE_Scanner.DeviceAdded -= OnDeviceAdded;
+            Connection.BLE_Scanner.DeviceRemoved -= OnDeviceRemoved;
+            Connection.BLE_Scanner.SignalStrengthUpdated -= DeviceWatcher_SignalStrengthUpdated;
+            base.OnClosed(e);
         }
 
         private void DeviceWatcher_SignalStrengthUpdated(object sender, System.Collections.Generic.Dictionary<ulong, int> e)

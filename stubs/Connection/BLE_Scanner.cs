@@ -38,6 +38,14 @@ namespace Connection
             timer = new Timer(_ => Scan(), null, 0, interval);
         }
 
+        public static void StopScan()
+        {
+            timer?.Dispose();
+            timer = null;
+            lock (inRange)
+                inRange.Clear();
+        }
+
         private static void Scan()
         {
             lock (inRange)
