@@ -41,9 +41,10 @@ namespace Connection
         public static void StopScan()
         {
             timer?.Dispose();
-            timer = null;
             lock (inRange)
+            {
                 inRange.Clear();
+            }
         }
 
         private static void Scan()
