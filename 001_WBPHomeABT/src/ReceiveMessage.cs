@@ -39,12 +39,12 @@ namespace WBP_Home_A_BT
                 Device = message[1],
                 CMD = (byte)(message[3] & 0x0F)
             };
-            if (message[3] == 0x0F && message.Length > 4 && message[4] == 0x00)
-                command.CMD = 0x0F;
+            if (message[3] == (byte)Enum.Command.deviceSNRead && message.Length > 4 && message[4] == 0x00)
+                command.CMD = (byte)Enum.Command.deviceSNRead;
             // A five-byte frame with 0x91 is a NACK. Masking alone would turn it into command 1.
-            if (message[3] == 0x91 && message.Length == 5)
+            if (message[3] == (byte)Enum.Command.NACK && message.Length == 5)
             {
-                command.CMD = 0x91;
+                command.CMD = (byte)Enum.Command.NACK;
             }
             int i;
             BitArray bitArray;

@@ -87,7 +87,7 @@ namespace WBP_Home_A_BT
                             new byte[] { 0x4D, 0xFF,0x02,(byte)Enum.Command.userInfoRead, 0x5B} 
                         });
             var result = SendMessage(massage, null, 3, true, 1000);
-            if (result.Item2.CMD == 0x91)
+            if (result.Item2.CMD == (byte)Enum.Command.NACK)
             {
                 Console.WriteLine("NACK");
                 return;

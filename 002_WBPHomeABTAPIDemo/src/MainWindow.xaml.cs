@@ -64,8 +64,7 @@ namespace WBP_Home_A_BT_API_Demo
             {
                 case 0://UserId Read
                     var result = await home.SendMessageAsync(WBP_Home_A_BT.SendMessage.ToCommand.userInfoRead());
-                    // 145 is the reply code this tool reports as NACK.
-                    if (result.callback.CMD == 145)
+                    if (result.callback.CMD == (byte)WBP_Home_A_BT.Enum.Command.NACK)
                     {
                         sb.Append("NACK");
                         break;
@@ -84,7 +83,7 @@ namespace WBP_Home_A_BT_API_Demo
                 case 1://Time Write
                     // Sends the PC's local time, not UTC.
                     result = home.SendMessage(WBP_Home_A_BT.SendMessage.ToCommand.timeWrite(DateTime.Now));
-                    if (result.callback.CMD == 145)
+                    if (result.callback.CMD == (byte)WBP_Home_A_BT.Enum.Command.NACK)
                     {
                         sb.Append("NACK");
                         break;
@@ -98,7 +97,7 @@ namespace WBP_Home_A_BT_API_Demo
                     break;
                 case 2://Time Read
                     result = home.SendMessage(WBP_Home_A_BT.SendMessage.ToCommand.timeRead());
-                    if (result.callback.CMD == 145)
+                    if (result.callback.CMD == (byte)WBP_Home_A_BT.Enum.Command.NACK)
                     {
                         sb.Append("NACK");
                         break;
@@ -117,7 +116,7 @@ namespace WBP_Home_A_BT_API_Demo
                     Mouse.OverrideCursor = Cursors.Wait;
                     result = await home.SendMessageAsync(WBP_Home_A_BT.SendMessage.ToCommand.dataReadUsual());
                     Mouse.OverrideCursor = null;
-                    if (result.callback.CMD == 145)
+                    if (result.callback.CMD == (byte)WBP_Home_A_BT.Enum.Command.NACK)
                     {
                         sb.Append("NACK");
                         break;
@@ -152,7 +151,7 @@ namespace WBP_Home_A_BT_API_Demo
                     Mouse.OverrideCursor = Cursors.Wait;
                     result = await home.SendMessageAsync(WBP_Home_A_BT.SendMessage.ToCommand.dataReadDiagnostic());
                     Mouse.OverrideCursor = null;
-                    if (result.callback.CMD == 145)
+                    if (result.callback.CMD == (byte)WBP_Home_A_BT.Enum.Command.NACK)
                     {
                         sb.Append("NACK");
                         break;
@@ -203,7 +202,7 @@ namespace WBP_Home_A_BT_API_Demo
                     bool checkUsual = (bool)checkBox_Clear_Usual.IsChecked;
                     bool checkDiagnotic = (bool)checkBox_Clear_Diag.IsChecked;
                     result = home.SendMessage(WBP_Home_A_BT.SendMessage.ToCommand.dataClearSelectMode(checkDiagnotic, checkUsual));
-                    if (result.callback.CMD == 145)
+                    if (result.callback.CMD == (byte)WBP_Home_A_BT.Enum.Command.NACK)
                     {
                         sb.Append("NACK");
                         break;
@@ -218,7 +217,7 @@ namespace WBP_Home_A_BT_API_Demo
                     break;
                 case 6://Current Data Clear
                     result = home.SendMessage(WBP_Home_A_BT.SendMessage.ToCommand.dataClearCurrentMode());
-                    if (result.callback.CMD == 145)
+                    if (result.callback.CMD == (byte)WBP_Home_A_BT.Enum.Command.NACK)
                     {
                         sb.Append("NACK");
                         break;
@@ -233,7 +232,7 @@ namespace WBP_Home_A_BT_API_Demo
                 case 7://UserID Write 
                     // The ID is sent as typed, with no length or character check.
                     result = home.SendMessage(WBP_Home_A_BT.SendMessage.ToCommand.userIDWrite(textBox_NewID.Text));
-                    if (result.callback.CMD == 145)
+                    if (result.callback.CMD == (byte)WBP_Home_A_BT.Enum.Command.NACK)
                     {
                         sb.Append("NACK");
                         break;
@@ -247,7 +246,7 @@ namespace WBP_Home_A_BT_API_Demo
                     break;
                 case 8://DeviceSN Read 
                     result = home.SendMessage(WBP_Home_A_BT.SendMessage.ToCommand.deviceSNRead());
-                    if (result.callback.CMD == 145)
+                    if (result.callback.CMD == (byte)WBP_Home_A_BT.Enum.Command.NACK)
                     {
                         sb.Append("NACK");
                         break;
