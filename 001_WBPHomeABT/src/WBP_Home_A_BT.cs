@@ -82,23 +82,23 @@ namespace WBP_Home_A_BT
             // success flag.
             Thread.Sleep(1000);
 
-            var massage = new Message((byte)Enum.Command.userInfoRead, new byte[][] 
+            var message = new Message((byte)Enum.Command.userInfoRead, new byte[][] 
                         { 
-                            new byte[] { 0x4D, 0xFF,0x02,(byte)Enum.Command.userInfoRead, 0x5B} 
+                            new byte[] { Header, 0xFF,0x02,(byte)Enum.Command.userInfoRead, 0x5B} 
                         });
-            var result = SendMessage(massage, null, 3, true, 1000);
-            if (result.Item2.CMD == (byte)Enum.Command.NACK)
+            var result = SendMessage(message, null, 3, true, 1000);
+            if (result.callback.CMD == (byte)Enum.Command.NACK)
             {
                 Console.WriteLine("NACK");
                 return;
             }
-            if (result.Item1 == false)
+            if (result.isReceived == false)
             {
                 Console.WriteLine("Failed");
                 return;
             }
 
-            if (!(result.Item2.Data is UserInfo info))
+            if (!(result.callback.Data is UserInfo info))
             {
                 Console.WriteLine("Failed");
                 return;
