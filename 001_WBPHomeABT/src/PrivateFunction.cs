@@ -28,7 +28,7 @@ namespace WBP_Home_A_BT
         /// </summary>
         internal static bool ChecksumOK(List<byte> byteList)
         {
-            int total = byteList.Count();
+            int total = byteList.Count;
 
             if(total < 2)
             {
@@ -38,7 +38,7 @@ namespace WBP_Home_A_BT
             byte[] byteAry = new byte[total - 1];
             byteList.CopyTo(0, byteAry, 0, total - 1);
 
-            return byteAry.Sum(x => (int)x) % 256 == byteList[total - 1];
+            return byteAry.Sum(x => x) % 256 == byteList[total - 1];
         }
     }
 }

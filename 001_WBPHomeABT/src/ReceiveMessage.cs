@@ -67,7 +67,7 @@ namespace WBP_Home_A_BT
                     startIndex = 32;
                     datas = new List<Data>();
 
-                    if (message.Count() <= 6)
+                    if (message.Length <= 6)
                     {
                         command.Data = datas;
                         break;
@@ -97,7 +97,7 @@ namespace WBP_Home_A_BT
                     dataDiag = new List<Data>();
 
                     // A reply too short to hold the count byte gives an empty list.
-                    if (message.Count() <= 7)
+                    if (message.Length <= 7)
                     {
                         command.Data = dataDiag;
                         break;
@@ -193,7 +193,7 @@ namespace WBP_Home_A_BT
                     // the first zero byte.
                     for (i = 5; i <= 24 && i < message.Length; i++)
                     {
-                        if (new byte[] { message[i] }[0] == 0) { break; }
+                        if (message[i] == 0) { break; }
                         idx += 1;
                     }
                     if (idx > 0)

@@ -102,7 +102,7 @@ namespace WBP_Home_A_BT.SendMessage
             // characters become '?'.
             ID = ID.Substring(0, Math.Min(11, ID.Length));
             bytes.AddRange(Encoding.ASCII.GetBytes(ID));
-            bytes.AddRange(new byte[11 - ID.Count()]);
+            bytes.AddRange(new byte[11 - ID.Length]);
             bytes.AddRange(new byte[10]);
             bytes.AddRange(PrivateFunction.GetChecksum(bytes));
             return new Message((byte)Enum.Command.userIDWrite, new byte[][] { bytes.ToArray() });
